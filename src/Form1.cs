@@ -59,7 +59,7 @@ namespace LegalAIAssistant
             httpClient.Timeout = TimeSpan.FromMinutes(2);
 
             // Load saved folder path from application settings
-            lawsFolder = LegalAIAssistant.My.MySettingsProperty.Settings.LawsFolder;
+            lawsFolder = My.MySettingsProperty.Settings.LawsFolder;
             
             // Validate folder path
             if (string.IsNullOrEmpty(lawsFolder))
@@ -96,8 +96,8 @@ namespace LegalAIAssistant
                     Txt_LawsPath.Text = lawsFolder;
 
                     // Save to application settings
-                    LegalAIAssistant.My.MySettingsProperty.Settings.LawsFolder = lawsFolder;
-                    LegalAIAssistant.My.MySettingsProperty.Settings.Save();
+                    My.MySettingsProperty.Settings.LawsFolder = lawsFolder;
+                    My.MySettingsProperty.Settings.Save();
 
                     // Reload laws from new folder
                     lawIndex.Clear();
@@ -149,7 +149,7 @@ namespace LegalAIAssistant
                         // keywords against it.
                         string lawName = Path.GetFileName(lawPath).ToLower();
                         // The indexer overwrites rather than throwing on a repeated key.
-                        lawIndex[lawName] = File.ReadAllText(lawPath, System.Text.Encoding.UTF8);
+                        lawIndex[lawName] = File.ReadAllText(lawPath, Encoding.UTF8);
                         laws_loaded++;
 
                         // Update title every 10 files for large collections
@@ -410,7 +410,7 @@ namespace LegalAIAssistant
             scores = scores.OrderByDescending(r => r.Item3).ToList();
 
             // Build result from top 2 matches
-            var sb = new System.Text.StringBuilder();
+            var sb = new StringBuilder();
             // OrderByDescending is stable, so equal scores keep the dictionary's enumeration
             // order.
             foreach (var match in scores.Take(2))
@@ -472,7 +472,7 @@ namespace LegalAIAssistant
             };
 
             string jsonPayload = JsonConvert.SerializeObject(requestData);
-            var content = new StringContent(jsonPayload, System.Text.Encoding.UTF8, "application/json");
+            var content = new StringContent(jsonPayload, Encoding.UTF8, "application/json");
 
             var response = await httpClient.PostAsync(AI_URL, content);
 
